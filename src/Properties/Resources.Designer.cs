@@ -659,6 +659,15 @@ namespace ActiveReports_Designer.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to Dorriria Report Designer.
+        /// </summary>
+        internal static string Title {
+            get {
+                return ResourceManager.GetString("Title", resourceCulture);
+            }
+        }
+        
         internal static string ToolBoxData {
             get {
                 return ResourceManager.GetString("ToolBoxData", resourceCulture);

@@ -55,6 +55,26 @@ namespace ActiveReports_Designer.Views
             fileStrip = reportDesigner.GetNamedToolStrip(NamedUserInterfaceElementNames.FileToolStrip);
             toolStripContainer.TopToolStripPanel.Join(fileStrip, 1);
             title = Resources.Title;
+            LoadResources();
+            reportDesigner.Toolbox = reportToolbox;
+            reportDesigner.PropertyGrid = reportPropertyGrid;
+            layerList.ReportDesigner = reportDesigner;
+            LoadTools(reportToolbox);
+            reportDesigner.LayoutChanged += OnLayoutChanged;
+            OverrideFileItems();
+            OverrideMenuItems();
+            OverrideEditMenuItems();
+            OverrideReportMenuItems();
+            // OnFile puts the recent files in place of the RF1 anchor each time the File menu opens.
+            ToolStripDropDownItem fileMenu = (ToolStripDropDownItem)menuStrip.Items[0];
+            fileMenu.DropDownItems.Add(new ToolStripSeparator { Name = "RF1" });
+            fileMenu.DropDownItems.Add(new ToolStripMenuItem(Resources.mnuExit, null, OnExit) { ToolTipText = Resources.mnuExitToolTip });
+            fileMenu.DropDownOpening += OnFile;
+            menuStrip.Items.Add(new ToolStripMenuItem(Resources.mnuSettings, imageList.Images[3], OnSettings) { ToolTipText = Resources.mnuSettingsToolTip });
+            ToolStripMenuItem helpMenu = new ToolStripMenuItem(Resources.mnuHelp) { ToolTipText = Resources.mnuHelpToolTip };
+            helpMenu.DropDownItems.Add(new ToolStripMenuItem(Resources.mnuHelp, imageList.Images[1], OnHelp) { ToolTipText = Resources.mnuHelpToolTip });
+            helpMenu.DropDownItems.Add(new ToolStripMenuItem(Resources.mnuAbout, imageList.Images[2], OnAbout) { ToolTipText = Resources.mnuAboutToolTip });
+            menuStrip.Items.Add(helpMenu);
         }
 
         #endregion Constructors
@@ -1299,7 +1319,7 @@ namespace ActiveReports_Designer.Views
         /// Directory of the last file opened, saved or recovered. It is the fallback starting
         /// folder for the file dialogs.
         /// </summary>
-        private string folder;
+        private string folder = string.Empty;
         private ImageList imageList;
         private readonly ToolStrip mcamStrip;
         private readonly ArrayList argList;
