@@ -1,16 +1,21 @@
 namespace ActiveReports_Common
 {
+    using System;
     using System.Diagnostics;
     using System.IO;
 
     public static class HelpBrowser
     {
         /// <summary>
-        /// Opens the page, relative to the current folder, with the system's handler for it.
+        /// Opens the page, relative to the current folder, with the system's handler for it:
+        /// xdg-open where the program runs on Unix.
         /// </summary>
         public static void Show(string relativePath)
         {
-            Process.Start(new ProcessStartInfo(Path.GetFullPath(relativePath)) { UseShellExecute = true });
+            string page = Path.GetFullPath(relativePath);
+            Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo("xdg-open", "\"" + page + "\"") { UseShellExecute = false }
+                : new ProcessStartInfo(page) { UseShellExecute = true });
         }
     }
 }
