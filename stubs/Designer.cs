@@ -156,7 +156,10 @@ namespace GrapeCity.ActiveReports.Design
             {
                 var grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = Report };
                 grid.PropertyValueChanged += (s, e) => IsDirty = true;
+                var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
                 dialog.Controls.Add(grid);
+                dialog.Controls.Add(ok);
+                dialog.AcceptButton = dialog.CancelButton = ok;
                 dialog.ShowDialog(this);
             }
         }
