@@ -64,7 +64,13 @@ namespace GrapeCity.ActiveReports.Design
             fileStrip.Items.Add(new ToolStripButton("&Save"));
 
             // Mono sizes a tool strip panel to one row: keep room for the two rows these strips take.
-            fileStrip.ParentChanged += (s, e) => fileStrip.Parent.MinimumSize = new System.Drawing.Size(0, menuStrip.Height + fileStrip.Height);
+            fileStrip.ParentChanged += (s, e) =>
+            {
+                if (fileStrip.Parent != null)
+                {
+                    fileStrip.Parent.MinimumSize = new System.Drawing.Size(0, menuStrip.Height + fileStrip.Height);
+                }
+            };
             NewReport();
         }
 
