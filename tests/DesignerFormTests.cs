@@ -107,6 +107,11 @@ namespace ActiveReports_Designer.Tests
             string copy = Env.Reports + "copy.rpx";
             using (var app = new App())
             {
+                app.Designer.Report.Sections["Detail"].Name = "Fresh";
+                app.Designer.IsDirty = true;
+                app.Click("&File", "&Save");
+                Assert.Contains("Fresh", File.ReadAllText(Env.Shared + "t.rpx"));
+                Assert.Equal(Title + " - t.rpx", app.Form.Text);
                 app.Open("c.rpx");
                 app.Designer.Report.Sections["Detail"].Controls[0].Name = "Renamed";
                 app.Designer.IsDirty = true;

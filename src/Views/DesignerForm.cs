@@ -1312,9 +1312,9 @@ namespace ActiveReports_Designer.Views
         private OpenFileDialog dlgOpenFile;
         private SaveFileDialog dlgSaveFile;
         /// <summary>
-        /// Null until the first new, open, save or recovery sets it.
+        /// The default new layout's name until an open, save or recovery sets another.
         /// </summary>
-        private string currentFileName;
+        private string currentFileName = StringConstants.TdotRpx;
         /// <summary>
         /// Directory of the last file opened, saved or recovered. It is the fallback starting
         /// folder for the file dialogs.
