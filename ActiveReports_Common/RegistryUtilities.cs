@@ -177,15 +177,7 @@ namespace ActiveReports_Common
         /// </summary>
         public static bool ValidateRunDialogRegistry(string akey)
         {
-            var myKey = Registry.CurrentUser.CreateSubKey(DorririaFolders.DorririaReportRegistryKey);
-            try
-            {
-                return myKey.GetValue(akey) != null;
-            }
-            finally
-            {
-                myKey.Close();
-            }
+            return new RegistryUtilities().GetRegStr(akey) != null;
         }
 
         /// <summary>
