@@ -50,8 +50,11 @@ namespace ActiveReports_Designer.Tests
         public void PreviewRunsTheLayoutOnItsDataShowsTheRowsAndSavesThem() => Env.Run(() =>
         {
             Data();
-            Env.Layout("orders.rpx", Customer + string.Format(ImageSet, string.Empty) + "<SubReport Name=\"Lines\" ReportName=\"-lines\" />");
-            Env.Layout("-lines.rpx", "<TextBox Name=\"Item\" DataField=\"@item\" />", Lines);
+            // The first sub-report lies in another folder; its sibling is still found in the reports folder.
+            Directory.CreateDirectory(Env.Shared + "Other");
+            Env.Layout("../../Other/-lines.rpx", "<TextBox Name=\"Item\" DataField=\"@item\" />", Lines);
+            Env.Layout("-names.rpx", Customer);
+            Env.Layout("orders.rpx", Customer + string.Format(ImageSet, string.Empty) + "<SubReport Name=\"Lines\" ReportName=\"" + Env.Shared + "Other/-lines\" /><SubReport Name=\"Names\" ReportName=\"-names\" />");
             string rdf = Env.Reports + "orders.rdf";
             List<string> rows = null;
             List<string> seen;
@@ -67,7 +70,7 @@ namespace ActiveReports_Designer.Tests
                 }));
             }, Dialogs.Pick(rdf));
             Assert.Equal(new[] { "Warning: MISSING.PNG\nFile not found.", "Preview: ", "Save: " }, seen);
-            Assert.Equal(new[] { "Ada | [IMAGE_HOLDER: image]", "    pen", "    ink", "Bob | (no photo)", "    pen", "    ink" }, rows);
+            Assert.Equal(new[] { "Ada | [IMAGE_HOLDER: image]", "    pen", "    ink", "    Ada", "    Bob", "Bob | (no photo)", "    pen", "    ink", "    Ada", "    Bob" }, rows);
             Assert.Equal(rows, File.ReadAllLines(rdf));
             System.Threading.Thread.Sleep(500);
             Assert.Equal(Path.GetFullPath(Env.Shared + "Machine/RpxViewer.htm"), File.ReadAllText(Env.Opened).Trim());

@@ -640,18 +640,20 @@ namespace ActiveReports_Designer.Views
                         // exception stops the check with false.
                         try
                         {
-                            // prefix is reassigned here, so later sibling sub-reports in this loop
-                            // are looked up from this sub-report's folder.
-                            prefix = Path.GetDirectoryName(newprefix);
-                            var reader = XmlReader.Create(newprefix);
+                            // The nested check looks up from this sub-report's folder; later
+                            // sibling sub-reports in this loop keep this report's prefix.
+                            string subprefix = Path.GetDirectoryName(newprefix);
                             var rpt2 = new SectionReport();
-                            rpt2.LoadLayout(reader);
-                            reader.Close();
+                            using (var reader = XmlReader.Create(newprefix))
+                            {
+                                rpt2.LoadLayout(reader);
+                            }
+
                             // The scripting reference is added before the nested check runs on
                             // this layout.
                             ActiveReportsScripting.AddScriptReference(rpt2);
                             subrpt.Report = rpt2;
-                            if (!CheckRpt(prefix, rpt2))
+                            if (!CheckRpt(subprefix, rpt2))
                             {
                                 return false;
                             }
