@@ -143,9 +143,8 @@ namespace ActiveReports_Designer.Classes
 				// int.Parse sits outside the try, so a stored value that is not a whole number
 				// throws to the caller instead of falling back to -1.
 				int reg2 = int.Parse(reg1);
-				// Zero and negative stored values both come back as -1, so a status of 0 written
-				// by WriteData is read back as -1.
-				if (reg2 > 0)
+				// Negative stored values come back as -1.
+				if (reg2 >= 0)
 				{
 					return reg2;
 				}

@@ -125,7 +125,7 @@ namespace ActiveReports_Designer.Views
             if (regVal != null)
             {
                 var retval = int.Parse(regVal);
-                if (retval > 0)
+                if (retval >= 0)
                 {
                     return retval;
                 }
