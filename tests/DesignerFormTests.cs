@@ -89,7 +89,14 @@ namespace ActiveReports_Designer.Tests
             string path = Env.Layout("b.rpx", Control);
             using (var app = new App())
             {
-                using (new Dialogs(Dialogs.Pick(path)))
+                app.Designer.IsDirty = true;
+                using (new Dialogs(Dialogs.Pick(path), Dialogs.Press("Cancel")))
+                {
+                    app.Click("&File", "&Open");
+                }
+
+                Assert.Equal(Title, app.Form.Text);
+                using (new Dialogs(Dialogs.Pick(path), Dialogs.Press("No")))
                 {
                     app.Click("&File", "&Open");
                 }
@@ -101,17 +108,22 @@ namespace ActiveReports_Designer.Tests
         });
 
         [Fact]
-        public void SaveWritesAChangedLayoutAndGoesThroughSaveAsForAnUnchangedOne() => Env.Run(() =>
+        public void SaveWritesAChangedLayoutAndGoesThroughSaveAsForANewOrUnchangedOne() => Env.Run(() =>
         {
             string path = Env.Layout("c.rpx", Control);
             string copy = Env.Reports + "copy.rpx";
+            string named = Env.Reports + "named.rpx";
             using (var app = new App())
             {
                 app.Designer.Report.Sections["Detail"].Name = "Fresh";
                 app.Designer.IsDirty = true;
-                app.Click("&File", "&Save");
-                Assert.Contains("Fresh", File.ReadAllText(Env.Shared + "t.rpx"));
-                Assert.Equal(Title + " - t.rpx", app.Form.Text);
+                using (new Dialogs(Dialogs.Pick(named)))
+                {
+                    app.Click("&File", "&Save");
+                }
+
+                Assert.Contains("Fresh", File.ReadAllText(named));
+                Assert.False(File.Exists(Env.Shared + "t.rpx"));
                 app.Open("c.rpx");
                 app.Designer.Report.Sections["Detail"].Controls[0].Name = "Renamed";
                 app.Designer.IsDirty = true;
@@ -148,7 +160,18 @@ namespace ActiveReports_Designer.Tests
                 file.ShowDropDown();
                 file.HideDropDown();
                 Assert.Equal(names, file.DropDownItems.Cast<ToolStripItem>().Skip(4).Take(5).Select(i => i.Text));
-                file.DropDownItems["RF3"].PerformClick();
+                app.Designer.IsDirty = true;
+                using (new Dialogs(Dialogs.Press("Cancel")))
+                {
+                    file.DropDownItems["RF3"].PerformClick();
+                }
+
+                Assert.Equal(Title, app.Form.Text);
+                using (new Dialogs(Dialogs.Press("No")))
+                {
+                    file.DropDownItems["RF3"].PerformClick();
+                }
+
                 Assert.Equal(Title + " - " + names[2], app.Form.Text);
                 Assert.Equal(new[] { names[2], names[0], names[1], names[3], names[4] }, Enumerable.Range(1, 5).Select(i => Env.Registered("RECENTFILE-" + i)));
                 string added = Env.Layout("f.rpx", Control);
@@ -203,7 +226,7 @@ namespace ActiveReports_Designer.Tests
             Assert.Equal(1, container.RegistryData.Rd.Status);
             Assert.Equal(path, container.RegistryData.Rd.RpxName);
             Assert.True(File.Exists(container.RegistryData.Rd.TmpName));
-            using (var dialogs = new Dialogs(Dialogs.Press("Yes")))
+            using (var dialogs = new Dialogs(Dialogs.Press("Yes"), Dialogs.Press("Cancel")))
             using (var app = new App())
             {
                 Assert.True(app.Recovered);
@@ -211,6 +234,9 @@ namespace ActiveReports_Designer.Tests
                 Assert.Equal(Title + " - " + path, app.Form.Text);
                 Assert.Equal("Unsaved", app.Designer.Report.Sections["Detail"].Controls[0].Name);
                 Assert.Equal("0", Env.Registered("RECOVERY-STATUS"));
+                app.Form.Close();
+                Assert.Equal("Save: Save changes to SelectedLink?", dialogs.Seen.Last());
+                Assert.True(File.Exists(container.RegistryData.Rd.TmpName));
             }
         });
 

@@ -41,19 +41,19 @@ namespace ActiveReports_Designer.Views
             InitializeComponent();
             this.registryForm = registryForm;
             this.registryUtilities = registryUtilities;
-            // This strip is looked up by name and joined on row 2 only when found. The menu and
-            // file strips, on rows 0 and 1, are joined without a check.
-            mcamStrip = reportDesigner.GetNamedToolStrip("Menus_Commands_Actions_Minus_FileToolStrip");
-            if (mcamStrip != null)
-            {
-                toolStripContainer.TopToolStripPanel.Join(mcamStrip, 2);
-            }
             // Filled by Main before the form runs and read once by CommandLineReports.
             argList = new ArrayList();
             menuStrip = reportDesigner.GetNamedToolStrip(NamedUserInterfaceElementNames.MenuStrip);
             toolStripContainer.TopToolStripPanel.Join(menuStrip, 0);
             fileStrip = reportDesigner.GetNamedToolStrip(NamedUserInterfaceElementNames.FileToolStrip);
             toolStripContainer.TopToolStripPanel.Join(fileStrip, 1);
+            // This strip is looked up by name and joined only when found, on row 2 after the menu
+            // and file strips, which are joined on rows 0 and 1 without a check.
+            mcamStrip = reportDesigner.GetNamedToolStrip("Menus_Commands_Actions_Minus_FileToolStrip");
+            if (mcamStrip != null)
+            {
+                toolStripContainer.TopToolStripPanel.Join(mcamStrip, 2);
+            }
             title = Resources.Title;
             LoadResources();
             reportDesigner.Toolbox = reportToolbox;
@@ -594,6 +594,13 @@ namespace ActiveReports_Designer.Views
             if (dlgOpenFile.ShowDialog(this) == DialogResult.OK)
             {
                 OnNew(sender, e);
+                // OnNew leaves the report dirty only when its save prompt was cancelled, and then
+                // nothing is loaded.
+                if (reportDesigner.IsDirty)
+                {
+                    return;
+                }
+
                 reportDesigner.LoadReport(new FileInfo(dlgOpenFile.FileName));
                 folder = Path.GetDirectoryName(dlgOpenFile.FileName);
                 currentFileName = dlgOpenFile.FileName;
@@ -637,13 +644,14 @@ namespace ActiveReports_Designer.Views
         }
 
         /// <summary>
-        /// A report with no unsaved changes goes through the Save As dialog; a changed one is
-        /// written straight to the resolved current name.
+        /// A report with no unsaved changes, or a new one that still has the default name, goes
+        /// through the Save As dialog; a changed one is written straight to the resolved current
+        /// name.
         /// </summary>
         private void OnSave(object sender, EventArgs e)
         {
             timer.Enabled = false;
-            if (!reportDesigner.IsDirty)
+            if (!reportDesigner.IsDirty || currentFileName == StringConstants.TdotRpx)
             {
                 OnSaveAs(sender, e);
             }
@@ -703,6 +711,12 @@ namespace ActiveReports_Designer.Views
 
             timer.Enabled = false;
             OnNew(sender, e);
+            // As in OnOpen, a cancelled save prompt leaves the report dirty and loads nothing.
+            if (reportDesigner.IsDirty)
+            {
+                return;
+            }
+
             reportDesigner.LoadReport(new FileInfo(s));
             folder = Path.GetDirectoryName(s);
             currentFileName = s;
@@ -1220,11 +1234,12 @@ namespace ActiveReports_Designer.Views
                 {
                     // The work is loaded from the temp copy, but the window and the recent list
                     // take the original report name, so the next save goes to the original file.
+                    // It stays unsaved, so closing asks to save it before the temp copy is deleted.
                     reportDesigner.LoadReport(new FileInfo(registryForm.RegistryData.Rd.TmpName));
                     folder = Path.GetDirectoryName(registryForm.RegistryData.Rd.RpxName);
                     currentFileName = registryForm.RegistryData.Rd.RpxName;
                     Text = title + " - " + registryForm.RegistryData.Rd.RpxName;
-                    reportDesigner.IsDirty = false;
+                    reportDesigner.IsDirty = true;
                     RecentFileSave(currentFileName);
                     EnableTabs();
                     return true;
