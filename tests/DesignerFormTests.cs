@@ -223,9 +223,9 @@ namespace ActiveReports_Designer.Tests
 
             var container = new RegistryContainer(new RegistryUtilities(), new RegistryData());
             container.ReadData();
-            Assert.Equal(1, container.RegistryData.Rd.Status);
-            Assert.Equal(path, container.RegistryData.Rd.RpxName);
-            Assert.True(File.Exists(container.RegistryData.Rd.TmpName));
+            Assert.Equal(1, container.RegistryData.RecoveryData.Status);
+            Assert.Equal(path, container.RegistryData.RecoveryData.RpxName);
+            Assert.True(File.Exists(container.RegistryData.RecoveryData.TmpName));
             using (var dialogs = new Dialogs(Dialogs.Press("Yes"), Dialogs.Press("Cancel")))
             using (var app = new App())
             {
@@ -236,7 +236,7 @@ namespace ActiveReports_Designer.Tests
                 Assert.Equal("0", Env.Registered("RECOVERY-STATUS"));
                 app.Form.Close();
                 Assert.Equal("Save: Save changes to SelectedLink?", dialogs.Seen.Last());
-                Assert.True(File.Exists(container.RegistryData.Rd.TmpName));
+                Assert.True(File.Exists(container.RegistryData.RecoveryData.TmpName));
             }
         });
 

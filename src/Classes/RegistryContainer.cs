@@ -54,44 +54,44 @@ namespace ActiveReports_Designer.Classes
 			// otherwise the default set by InitData stays.
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecoveryStatus))
 			{
-				this.RegistryData.Rd.Status = GetRegI(RegistryRecoveryStatus);
+				this.RegistryData.RecoveryData.Status = GetRegI(RegistryRecoveryStatus);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecoveryRpx))
 			{
-				this.RegistryData.Rd.RpxName = GetRegS(RegistryRecoveryRpx);
+				this.RegistryData.RecoveryData.RpxName = GetRegS(RegistryRecoveryRpx);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecoveryTmp))
 			{
-				this.RegistryData.Rd.TmpName = GetRegS(RegistryRecoveryTmp);
+				this.RegistryData.RecoveryData.TmpName = GetRegS(RegistryRecoveryTmp);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecentFile1))
 			{
 				// Recent files use indices 1 to 5 of a six-slot array; index 0 is never read from
 				// or written to the registry.
-				this.RegistryData.Rf[1] = GetRegS(RegistryRecentFile1);
+				this.RegistryData.RecentFiles[1] = GetRegS(RegistryRecentFile1);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecentFile2))
 			{
-				this.RegistryData.Rf[2] = GetRegS(RegistryRecentFile2);
+				this.RegistryData.RecentFiles[2] = GetRegS(RegistryRecentFile2);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecentFile3))
 			{
-				this.RegistryData.Rf[3] = GetRegS(RegistryRecentFile3);
+				this.RegistryData.RecentFiles[3] = GetRegS(RegistryRecentFile3);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecentFile4))
 			{
-				this.RegistryData.Rf[4] = GetRegS(RegistryRecentFile4);
+				this.RegistryData.RecentFiles[4] = GetRegS(RegistryRecentFile4);
 			}
 
 			if (RegistryUtilities.ValidateRunDialogRegistry(RegistryRecentFile5))
 			{
-				this.RegistryData.Rf[5] = GetRegS(RegistryRecentFile5);
+				this.RegistryData.RecentFiles[5] = GetRegS(RegistryRecentFile5);
 			}
 		}
 
@@ -102,14 +102,14 @@ namespace ActiveReports_Designer.Classes
 		{
 			// Every value is written on each call; the bool results of the setters are discarded,
 			// so a failed write goes unreported.
-			SetRegI(RegistryRecoveryStatus, this.RegistryData.Rd.Status);
-			SetRegS(RegistryRecoveryRpx, this.RegistryData.Rd.RpxName);
-			SetRegS(RegistryRecoveryTmp, this.RegistryData.Rd.TmpName);
-			SetRegS(RegistryRecentFile1, this.RegistryData.Rf[1]);
-			SetRegS(RegistryRecentFile2, this.RegistryData.Rf[2]);
-			SetRegS(RegistryRecentFile3, this.RegistryData.Rf[3]);
-			SetRegS(RegistryRecentFile4, this.RegistryData.Rf[4]);
-			SetRegS(RegistryRecentFile5, this.RegistryData.Rf[5]);
+			SetRegI(RegistryRecoveryStatus, this.RegistryData.RecoveryData.Status);
+			SetRegS(RegistryRecoveryRpx, this.RegistryData.RecoveryData.RpxName);
+			SetRegS(RegistryRecoveryTmp, this.RegistryData.RecoveryData.TmpName);
+			SetRegS(RegistryRecentFile1, this.RegistryData.RecentFiles[1]);
+			SetRegS(RegistryRecentFile2, this.RegistryData.RecentFiles[2]);
+			SetRegS(RegistryRecentFile3, this.RegistryData.RecentFiles[3]);
+			SetRegS(RegistryRecentFile4, this.RegistryData.RecentFiles[4]);
+			SetRegS(RegistryRecentFile5, this.RegistryData.RecentFiles[5]);
 		}
 
 		/// <summary>
@@ -248,16 +248,16 @@ namespace ActiveReports_Designer.Classes
 			// slots 2 to 5 read "2" to "5" until the registry supplies a value.
 			for (int i = 0; i < 6; i++)
 			{
-				this.RegistryData.Rf[i] = i.ToString();
+				this.RegistryData.RecentFiles[i] = i.ToString();
 			}
 
-			this.RegistryData.Rf[1] = this.registryUtilities.GetReportsDirectory() + "\\T.RPX";
+			this.RegistryData.RecentFiles[1] = this.registryUtilities.GetReportsDirectory() + "\\T.RPX";
 			// The temporary file name is made on every read, even when the registry later supplies
 			// a stored one.
 			string tempFile = this.registryUtilities.TempName("ActiveReports_Designer_Temp", ".RPX");
-			this.RegistryData.Rd.RpxName = StringConstants.TdotRpx;
-			this.RegistryData.Rd.TmpName = tempFile;
-			this.RegistryData.Rd.Status = 0;
+			this.RegistryData.RecoveryData.RpxName = StringConstants.TdotRpx;
+			this.RegistryData.RecoveryData.TmpName = tempFile;
+			this.RegistryData.RecoveryData.Status = 0;
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace ActiveReports_Designer.Classes
 		/// <value>
 		/// The recovery data.
 		/// </value>
-		public RecoveryData Rd { get; set; } = new RecoveryData();
+		public RecoveryData RecoveryData { get; set; } = new RecoveryData();
 
 		/// <summary>
 		/// Gets or sets the recent files.
@@ -19,6 +19,6 @@ namespace ActiveReports_Designer.Classes
 		/// <value>
 		/// The recent files.
 		/// </value>
-		public string[] Rf { get; set; } = new string[6];
+		public string[] RecentFiles { get; set; } = new string[6];
 	}
 }

@@ -24,7 +24,7 @@ namespace ActiveReports_Designer.Views
     {
         #region Fields
 
-        private readonly RegistryContainer registryForm;
+        private readonly RegistryContainer registryContainer;
         private readonly RegistryUtilities registryUtilities;
 
         #endregion Fields
@@ -34,12 +34,12 @@ namespace ActiveReports_Designer.Views
         /// <summary>
         /// Initializes a new instance of the <see cref="DesignerForm"/> class.
         /// </summary>
-        /// <param name="registryForm">Registry data container</param>
+        /// <param name="registryContainer">Registry data container</param>
         /// <param name="registryUtilities">Registry helper functions</param>
-        public DesignerForm(RegistryContainer registryForm, RegistryUtilities registryUtilities)
+        public DesignerForm(RegistryContainer registryContainer, RegistryUtilities registryUtilities)
         {
             InitializeComponent();
-            this.registryForm = registryForm;
+            this.registryContainer = registryContainer;
             this.registryUtilities = registryUtilities;
             // Filled by Main before the form runs and read once by CommandLineReports.
             argList = new ArrayList();
@@ -490,7 +490,8 @@ namespace ActiveReports_Designer.Views
 
         /// <summary>
         /// Rebuilds the recent-file entries of the File drop-down, and sender must be a
-        /// ToolStripDropDownItem. Rf is used from slot 1 (newest) to slot 5; slot 0 is never read.
+        /// ToolStripDropDownItem. RecentFiles is used from slot 1 (newest) to slot 5; slot 0 is
+        /// never read.
         /// </summary>
         private void OnFile(object sender, EventArgs e)
         {
@@ -532,7 +533,7 @@ namespace ActiveReports_Designer.Views
             for (int i = 1; i <= 5; i++)
             {
                 string name = "RF" + i.ToString();
-                string fn = registryForm.RegistryData.Rf[i];
+                string fn = registryContainer.RegistryData.RecentFiles[i];
 
                 // Names of one character or less, and files that no longer exist, get no entry.
                 if (fn.Length > 1 && File.Exists(fn))
@@ -680,23 +681,23 @@ namespace ActiveReports_Designer.Views
             ToolStripMenuItem item = sender as ToolStripMenuItem;
             if (item.Name.CompareTo("RF1") == 0)
             {
-                s = registryForm.RegistryData.Rf[1];
+                s = registryContainer.RegistryData.RecentFiles[1];
             }
             else if (item.Name.CompareTo("RF2") == 0)
             {
-                s = registryForm.RegistryData.Rf[2];
+                s = registryContainer.RegistryData.RecentFiles[2];
             }
             else if (item.Name.CompareTo("RF3") == 0)
             {
-                s = registryForm.RegistryData.Rf[3];
+                s = registryContainer.RegistryData.RecentFiles[3];
             }
             else if (item.Name.CompareTo("RF4") == 0)
             {
-                s = registryForm.RegistryData.Rf[4];
+                s = registryContainer.RegistryData.RecentFiles[4];
             }
             else if (item.Name.CompareTo("RF5") == 0)
             {
-                s = registryForm.RegistryData.Rf[5];
+                s = registryContainer.RegistryData.RecentFiles[5];
             }
             else
             {
@@ -801,27 +802,27 @@ namespace ActiveReports_Designer.Views
         /// </summary>
         private int RecentFileExists(string filename)
         {
-            if (registryForm.RegistryData.Rf[1].CompareTo(filename) == 0)
+            if (registryContainer.RegistryData.RecentFiles[1].CompareTo(filename) == 0)
             {
                 return 1;
             }
 
-            if (registryForm.RegistryData.Rf[2].CompareTo(filename) == 0)
+            if (registryContainer.RegistryData.RecentFiles[2].CompareTo(filename) == 0)
             {
                 return 2;
             }
 
-            if (registryForm.RegistryData.Rf[3].CompareTo(filename) == 0)
+            if (registryContainer.RegistryData.RecentFiles[3].CompareTo(filename) == 0)
             {
                 return 3;
             }
 
-            if (registryForm.RegistryData.Rf[4].CompareTo(filename) == 0)
+            if (registryContainer.RegistryData.RecentFiles[4].CompareTo(filename) == 0)
             {
                 return 4;
             }
 
-            if (registryForm.RegistryData.Rf[5].CompareTo(filename) == 0)
+            if (registryContainer.RegistryData.RecentFiles[5].CompareTo(filename) == 0)
             {
                 return 5;
             }
@@ -845,11 +846,11 @@ namespace ActiveReports_Designer.Views
 
             for (int i = index; i > 1; i--)
             {
-                registryForm.RegistryData.Rf[i] = registryForm.RegistryData.Rf[i - 1];
+                registryContainer.RegistryData.RecentFiles[i] = registryContainer.RegistryData.RecentFiles[i - 1];
             }
 
-            registryForm.RegistryData.Rf[1] = filename;
-            registryForm.WriteData();
+            registryContainer.RegistryData.RecentFiles[1] = filename;
+            registryContainer.WriteData();
             timer.Enabled = true;
         }
 
@@ -865,20 +866,20 @@ namespace ActiveReports_Designer.Views
                 // Kept dirty after writing the temp copy. The autosave is not a real save, so the
                 // close prompt must still appear and the next tick must write again.
                 reportDesigner.IsDirty = true;
-                registryForm.RegistryData.Rd.RpxName = currentFileName;
-                registryForm.RegistryData.Rd.TmpName = tempFile;
-                registryForm.RegistryData.Rd.Status = 1;
-                registryForm.WriteData();
+                registryContainer.RegistryData.RecoveryData.RpxName = currentFileName;
+                registryContainer.RegistryData.RecoveryData.TmpName = tempFile;
+                registryContainer.RegistryData.RecoveryData.Status = 1;
+                registryContainer.WriteData();
                 timer.Enabled = true;
             }
             else
             {
                 // Nothing is unsaved, so a status 1 left by an earlier tick is cleared. A crash
                 // after the work was saved or discarded then offers no stale recovery.
-                if (registryForm.RegistryData.Rd.Status == 1)
+                if (registryContainer.RegistryData.RecoveryData.Status == 1)
                 {
-                    registryForm.RegistryData.Rd.Status = 0;
-                    registryForm.WriteData();
+                    registryContainer.RegistryData.RecoveryData.Status = 0;
+                    registryContainer.WriteData();
                 }
             }
         }
@@ -1218,27 +1219,27 @@ namespace ActiveReports_Designer.Views
 
         private bool CheckForRecovery()
         {
-            registryForm.ReadData();
+            registryContainer.ReadData();
             // Status 1 means a minute autosave left a temp copy that was never saved or discarded;
             // 0 means there is nothing to recover.
-            bool flag = registryForm.RegistryData.Rd.Status == 1;
+            bool flag = registryContainer.RegistryData.RecoveryData.Status == 1;
             // Status is cleared and written before the prompt. A declined recovery, or a crash
             // while the temp file loads, is then not offered again at the next start.
-            registryForm.RegistryData.Rd.Status = 0;
-            registryForm.WriteData();
+            registryContainer.RegistryData.RecoveryData.Status = 0;
+            registryContainer.WriteData();
             if (flag)
             {
                 string s = Resources.recovery;
-                string str = registryForm.RegistryData.Rd.RpxName.ToUpper();
+                string str = registryContainer.RegistryData.RecoveryData.RpxName.ToUpper();
                 if (MessageBox.Show(s + "\n\n" + str, title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     // The work is loaded from the temp copy, but the window and the recent list
                     // take the original report name, so the next save goes to the original file.
                     // It stays unsaved, so closing asks to save it before the temp copy is deleted.
-                    reportDesigner.LoadReport(new FileInfo(registryForm.RegistryData.Rd.TmpName));
-                    folder = Path.GetDirectoryName(registryForm.RegistryData.Rd.RpxName);
-                    currentFileName = registryForm.RegistryData.Rd.RpxName;
-                    Text = title + " - " + registryForm.RegistryData.Rd.RpxName;
+                    reportDesigner.LoadReport(new FileInfo(registryContainer.RegistryData.RecoveryData.TmpName));
+                    folder = Path.GetDirectoryName(registryContainer.RegistryData.RecoveryData.RpxName);
+                    currentFileName = registryContainer.RegistryData.RecoveryData.RpxName;
+                    Text = title + " - " + registryContainer.RegistryData.RecoveryData.RpxName;
                     reportDesigner.IsDirty = true;
                     RecentFileSave(currentFileName);
                     EnableTabs();
@@ -1309,8 +1310,8 @@ namespace ActiveReports_Designer.Views
             }
 
             // Cleared on a normal exit so the next start offers no recovery.
-            registryForm.RegistryData.Rd.Status = 0;
-            registryForm.WriteData();
+            registryContainer.RegistryData.RecoveryData.Status = 0;
+            registryContainer.WriteData();
             // The flag must be set before Application.Exit. That call raises FormClosing again,
             // and with the flag still false OnFormClosing would run Exit a second time and could
             // ask about unsaved changes again.
