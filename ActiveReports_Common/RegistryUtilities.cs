@@ -16,14 +16,13 @@ namespace ActiveReports_Common
 
         private string GetRegStr(string vkey)
         {
-            string AR_RK = AR_REGISTRY_KEY;
-            var myKey = Registry.CurrentUser.CreateSubKey(AR_RK);
+            var myKey = Registry.CurrentUser.CreateSubKey(AR_REGISTRY_KEY);
             string retval = null;
             try
             {
                 retval = myKey.GetValue(vkey).ToString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             finally
@@ -120,10 +119,9 @@ namespace ActiveReports_Common
 
         public string TempName(string Filename, string Ext)
         {
-            string file = Filename;
             string dir = GetTmpDirectory();
 
-            return (Utilities.AddPrefixSuffix(file, dir, Ext));
+            return (Utilities.AddPrefixSuffix(Filename, dir, Ext));
         }
 
         string m_last_path = null;
@@ -147,16 +145,14 @@ namespace ActiveReports_Common
 
         public bool SetLastPath(String value)
         {
-            string A_R_K = AR_REGISTRY_KEY;
-            var myKey = Registry.CurrentUser.CreateSubKey(A_R_K);
-            string vvalue = value;
+            var myKey = Registry.CurrentUser.CreateSubKey(AR_REGISTRY_KEY);
             bool retval = true;
 
             try
             {
-                myKey.SetValue("LastPath", vvalue);
+                myKey.SetValue("LastPath", value);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 retval = false;
             }
