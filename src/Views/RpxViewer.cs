@@ -43,13 +43,13 @@ namespace ActiveReports_Designer.Views
         /// Culture is set before InitializeComponent and LoadResources, which read localized
         /// resources.
         /// </summary>
-        public RpxViewer(ActiveReports_Common.IExceptionDispatchService exceptionDispatchService, ActiveReports_Common.RegistryUtilities registryUtilities, string innFolder)
+        public RpxViewer(ActiveReports_Common.IExceptionDispatchService exceptionDispatchService, ActiveReports_Common.RegistryUtilities registryUtilities, string initialFolder)
         {
             this.exceptionDispatchService = exceptionDispatchService;
             this.registryUtilities = registryUtilities;
             DorririaSettings.SetupRuntimeCulture();
             InitializeComponent();
-            folder = innFolder;
+            folder = initialFolder;
             LoadResources();
         }
 
@@ -70,8 +70,7 @@ namespace ActiveReports_Designer.Views
             // Cleared on each preload, so a data file picked by hand is reused only within one
             // report tree.
             xmlOverride = string.Empty;
-            string reportsdirectory = registryUtilities.GetReportsDirectory();
-            return CheckRpt(reportsdirectory, Report);
+            return CheckRpt(registryUtilities.GetReportsDirectory(), Report);
         }
         
         protected override void Dispose(bool disposing)
@@ -148,10 +147,8 @@ namespace ActiveReports_Designer.Views
         {
             // Indexes 0 and 1 match the Save16x16.ico and Help.ico keys set in
             // InitializeComponent.
-            Image spicSaveAs = imageList.Images[0];
-            arvMain.Toolbar.ToolStrip.Items.Add(save, spicSaveAs, OnSave);
-            Image spicHelp = imageList.Images[1];
-            arvMain.Toolbar.ToolStrip.Items.Add(help, spicHelp, OnHelp);
+            arvMain.Toolbar.ToolStrip.Items.Add(save, imageList.Images[0], OnSave);
+            arvMain.Toolbar.ToolStrip.Items.Add(help, imageList.Images[1], OnHelp);
             // Errors from Run are captured, not thrown, and are reported together by the dispatch
             // service below.
             try
@@ -238,7 +235,7 @@ namespace ActiveReports_Designer.Views
             const string notFoundProperty = "IMAGE_NOT_FOUND";
 
             Label lblImageNotFound = null;
-            Picture p;
+            Picture picture;
             TextBox txt;
             ARControl fileNameControl;
             ARControl holderControl;
@@ -321,10 +318,10 @@ namespace ActiveReports_Designer.Views
 
             if (holderControl.GetType().ToString() == "GrapeCity.ActiveReports.SectionReportModel.Picture")
             {
-                p = holderControl as Picture;
-                if (p != null)
+                picture = holderControl as Picture;
+                if (picture != null)
                 {
-                    p.Visible = true;
+                    picture.Visible = true;
                 }
             }
 
@@ -357,10 +354,10 @@ namespace ActiveReports_Designer.Views
             {
                 try
                 {
-                    string s1 = txt.Value.ToString();
-                    if (s1 != null)
+                    string text = txt.Value.ToString();
+                    if (text != null)
                     {
-                        string file = s1.Trim();
+                        string file = text.Trim();
                         if (file != null && file.Length >= 1)
                         {
                             // A name without an extension is treated as a bitmap, so "logo"
@@ -424,9 +421,9 @@ namespace ActiveReports_Designer.Views
                     lblImageNotFound.Visible = false;
                 }
 
-                if (p != null)
+                if (picture != null)
                 {
-                    p.Image = (GrapeCity.ActiveReports.Document.Drawing.Image)image;
+                    picture.Image = (GrapeCity.ActiveReports.Document.Drawing.Image)image;
                 }
             }
 
@@ -439,11 +436,11 @@ namespace ActiveReports_Designer.Views
                     lblImageNotFound.Visible = true;
                 }
 
-                if (p != null)
+                if (picture != null)
                 {
-                    p.Image = null;
+                    picture.Image = null;
 
-                    p.Visible = false;
+                    picture.Visible = false;
                 }
             }
 
@@ -471,8 +468,8 @@ namespace ActiveReports_Designer.Views
 
             while (more)
             {
-                string label = "_" + n.ToString();
-                more = CheckForImage(detail, label);
+                string suffix = "_" + n.ToString();
+                more = CheckForImage(detail, suffix);
                 ++n;
             }
         }
@@ -492,10 +489,9 @@ namespace ActiveReports_Designer.Views
                 return false;
             }
 
-            XMLDataSource xmlDatasource = new XMLDataSource();
             // Only an exact XMLDataSource gets its file resolved. Other data sources pass
             // unchanged.
-            if (rpt.DataSource.GetType() == xmlDatasource.GetType())
+            if (rpt.DataSource.GetType() == typeof(XMLDataSource))
             {
                 XMLDataSource xml = (XMLDataSource)rpt.DataSource;
                 string url = xml.FileURL;
@@ -518,10 +514,10 @@ namespace ActiveReports_Designer.Views
                     string newfilename = Utilities.AddPrefixSuffix(justfilename, registryUtilities.GetXmlDirectory(), ".xml");
                     if (!File.Exists(newfilename))
                     {
-                        string jfnewfilename = registryUtilities.PleaseFindThisFile(newfilename);
-                        if (jfnewfilename != null)
+                        string foundfilename = registryUtilities.PleaseFindThisFile(newfilename);
+                        if (foundfilename != null)
                         {
-                            newfilename = jfnewfilename;
+                            newfilename = foundfilename;
                         }
                     }
 
@@ -615,21 +611,20 @@ namespace ActiveReports_Designer.Views
 
                     else
                     {
-                        string chk = Path.GetFileNameWithoutExtension(subrpt.ReportName);
+                        string subReportName = Path.GetFileNameWithoutExtension(subrpt.ReportName);
                         // Names not starting with '-' only warn, and the check goes on. An empty
                         // name gives no warning.
-                        if (chk.Length > 0 && chk[0] != '-')
+                        if (subReportName.Length > 0 && subReportName[0] != '-')
                         {
-                            var subReportfilename = Path.GetFileNameWithoutExtension(subrpt.ReportName);
-                            _ = MessageBox.Show(string.Format(ActiveReports_Common.SharedResources.BadSubReportFileName, subReportfilename), warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            _ = MessageBox.Show(string.Format(ActiveReports_Common.SharedResources.BadSubReportFileName, subReportName), warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         }
 
                         string filename = subrpt.ReportName;
                         filename = Utilities.AddPrefixSuffix(filename, string.Empty, ".rpx");
-                        string newprefix = registryUtilities.ReportFileExists(filename, prefix);
+                        string layoutPath = registryUtilities.ReportFileExists(filename, prefix);
                         // An empty result means the layout was not found. Otherwise the result is
                         // the path of the layout file.
-                        if (newprefix.Length < 1)
+                        if (layoutPath.Length < 1)
                         {
                             filename = Utilities.AddPrefixSuffix(filename, registryUtilities.GetReportsDirectory(), ".rpx");
                             ShowFileNotFoundMessage(filename);
@@ -642,18 +637,18 @@ namespace ActiveReports_Designer.Views
                         {
                             // The nested check looks up from this sub-report's folder; later
                             // sibling sub-reports in this loop keep this report's prefix.
-                            string subprefix = Path.GetDirectoryName(newprefix);
-                            var rpt2 = new SectionReport();
-                            using (var reader = XmlReader.Create(newprefix))
+                            string subprefix = Path.GetDirectoryName(layoutPath);
+                            var subReportLayout = new SectionReport();
+                            using (var reader = XmlReader.Create(layoutPath))
                             {
-                                rpt2.LoadLayout(reader);
+                                subReportLayout.LoadLayout(reader);
                             }
 
                             // The scripting reference is added before the nested check runs on
                             // this layout.
-                            ActiveReportsScripting.AddScriptReference(rpt2);
-                            subrpt.Report = rpt2;
-                            if (!CheckRpt(subprefix, rpt2))
+                            ActiveReportsScripting.AddScriptReference(subReportLayout);
+                            subrpt.Report = subReportLayout;
+                            if (!CheckRpt(subprefix, subReportLayout))
                             {
                                 return false;
                             }
