@@ -115,19 +115,19 @@ namespace ActiveReports_Designer.Classes
 		/// <summary>
 		/// Gets the registry integer value.
 		/// </summary>
-		/// <param name="akey">The a key.</param>
+		/// <param name="name">The registry value name.</param>
 		/// <returns>Returns the registry integer value.</returns>
-		private static int GetRegI(string akey)
+		private static int GetRegI(string name)
 		{
 			// CreateSubKey opens the key or creates it, so even a read can create the key under
 			// the current user.
 			RegistryKey objRegistryKey = Registry.CurrentUser.CreateSubKey(DorririaFolders.DorririaReportRegistryKey);
-			string reg1 = null;
+			string stored = null;
 
 			try
 			{
 				// A missing value gives null, which falls through to the -1 result.
-				reg1 = objRegistryKey.GetValue(akey, null)?.ToString();
+				stored = objRegistryKey.GetValue(name, null)?.ToString();
 			}
 			catch (Exception)
 			{
@@ -138,15 +138,15 @@ namespace ActiveReports_Designer.Classes
 				objRegistryKey?.Close();
 			}
 
-			if (reg1 != null)
+			if (stored != null)
 			{
 				// int.Parse sits outside the try, so a stored value that is not a whole number
 				// throws to the caller instead of falling back to -1.
-				int reg2 = int.Parse(reg1);
+				int value = int.Parse(stored);
 				// Negative stored values come back as -1.
-				if (reg2 >= 0)
+				if (value >= 0)
 				{
-					return reg2;
+					return value;
 				}
 			}
 
@@ -156,17 +156,16 @@ namespace ActiveReports_Designer.Classes
 		/// <summary>
 		/// Gets the registry string value.
 		/// </summary>
-		/// <param name="vkey">The v key value.</param>
+		/// <param name="name">The registry value name.</param>
 		/// <returns>Returns the registry string value.</returns>
-		private static string GetRegS(string vkey)
+		private static string GetRegS(string name)
 		{
 			RegistryKey objRegistryKey = Registry.CurrentUser.CreateSubKey(DorririaFolders.DorririaReportRegistryKey);
 			try
 			{
 				// A missing value or a swallowed exception both give null, and ReadData then
 				// stores that null over the default.
-				string reg1 = objRegistryKey.GetValue(vkey, null)?.ToString();
-				return reg1;
+				return objRegistryKey.GetValue(name, null)?.ToString();
 			}
 			catch (Exception)
 			{
@@ -183,20 +182,19 @@ namespace ActiveReports_Designer.Classes
 		/// <summary>
 		/// Sets the registry integer value.
 		/// </summary>
-		/// <param name="akey"> The a key.</param>
+		/// <param name="name">The registry value name.</param>
 		/// <param name="value">The value.</param>
 		/// <returns>Returns true if registry set correctly, otherwise false.</returns>
-		private static bool SetRegI(string akey, int value)
+		private static bool SetRegI(string name, int value)
 		{
 			RegistryKey objRegistryKey = Registry.CurrentUser.CreateSubKey(DorririaFolders.DorririaReportRegistryKey);
-			string reg1 = value.ToString();
 			bool functionReturnValue = true;
 
 			try
 			{
 				// The integer is stored as a string, which is why GetRegI parses the text form
 				// rather than casting.
-				objRegistryKey.SetValue(akey, reg1);
+				objRegistryKey.SetValue(name, value.ToString());
 			}
 			catch (Exception)
 			{
@@ -213,19 +211,18 @@ namespace ActiveReports_Designer.Classes
 		/// <summary>
 		/// Sets the registry string value.
 		/// </summary>
-		/// <param name="vkey">The v key.</param>
+		/// <param name="name">The registry value name.</param>
 		/// <param name="value">The value.</param>
 		/// <returns>Returns true if registry set correctly, otherwise false.</returns>
-		private static bool SetRegS(string vkey, string value)
+		private static bool SetRegS(string name, string value)
 		{
 			RegistryKey objRegistryKey = Registry.CurrentUser.CreateSubKey(DorririaFolders.DorririaReportRegistryKey);
-			string reg1 = value;
 			bool functionReturnValue = true;
 
 			try
 			{
 				// A null value makes SetValue throw, which is caught here and reported as false.
-				objRegistryKey.SetValue(vkey, reg1);
+				objRegistryKey.SetValue(name, value);
 			}
 			catch (Exception)
 			{
