@@ -12,9 +12,7 @@ namespace ActiveReports_Designer.Views
     using System.Drawing.Design;
     using System.Windows.Forms;
     using System.Collections.Generic;
-    using System.Reflection;
     using System;
-    using System.Resources;
     using System.Data;
     using System.Data.OleDb;
     using System.Data.Odbc;
@@ -98,38 +96,37 @@ namespace ActiveReports_Designer.Views
             {
                 // Each argument is trimmed, has every '@' turned into a space and is lowercased,
                 // so stored paths and recent-file entries arrive lowercased.
-                string s1 = argument.Trim().Replace('@', ' ').ToLower();
-                list.Add(s1);
+                list.Add(argument.Trim().Replace('@', ' ').ToLower());
             }
 
-            string s2 = string.Empty;
+            string name = string.Empty;
 
             // Arguments without an extension are joined with spaces until one with an extension
             // closes the name. For example, "designer.exe", "sales", "q1.rpx" gives "sales
             // q1.rpx". Trailing words that never reach an extension are dropped.
             foreach (object o in list)
             {
-                string s1 = o.ToString().ToLower();
-                if (s2.Length > 0)
+                string token = o.ToString().ToLower();
+                if (name.Length > 0)
                 {
-                    s2 += " ";
+                    name += " ";
                 }
 
-                s2 += s1;
-                string extension = Path.GetExtension(s1).ToLower();
+                name += token;
+                string extension = Path.GetExtension(token).ToLower();
                 if (extension.Length != 0)
                 {
                     // An .exe or .dll token, normally the program path, discards everything
                     // gathered so far, together with any words before it.
                     if (extension == ".exe" || extension == ".dll")
                     {
-                        s2 = string.Empty;
+                        name = string.Empty;
                     }
 
-                    if (s2.Length != 0)
+                    if (name.Length != 0)
                     {
-                        form.argList.Add(s2);
-                        s2 = string.Empty;
+                        form.argList.Add(name);
+                        name = string.Empty;
                     }
                 }
             }
@@ -168,8 +165,7 @@ namespace ActiveReports_Designer.Views
             Type[] deftools = { typeof(DataSet), typeof(DataView), typeof(OleDbConnection), typeof(OleDbDataAdapter), typeof(OdbcConnection), typeof(OdbcDataAdapter), typeof(SqlConnection), typeof(SqlDataAdapter) };
             foreach (Type t in deftools)
             {
-                ToolboxItem tbi = new ToolboxItem(t);
-                toolbox.AddToolboxItem(tbi, "Data");
+                toolbox.AddToolboxItem(new ToolboxItem(t), "Data");
             }
         }
 
@@ -533,13 +529,12 @@ namespace ActiveReports_Designer.Views
             for (int i = 1; i <= 5; i++)
             {
                 string name = "RF" + i.ToString();
-                string fn = registryContainer.RegistryData.RecentFiles[i];
+                string filename = registryContainer.RegistryData.RecentFiles[i];
 
                 // Names of one character or less, and files that no longer exist, get no entry.
-                if (fn.Length > 1 && File.Exists(fn))
+                if (filename.Length > 1 && File.Exists(filename))
                 {
-                    EventHandler ev = OnRecentFile;
-                    ToolStripMenuItem newItem = new ToolStripMenuItem(fn, null, ev, name);
+                    ToolStripMenuItem newItem = new ToolStripMenuItem(filename, null, OnRecentFile, name);
 
                     // The old RF1 placeholder is replaced only when slot 1 yields an entry. Later
                     // entries follow it because index moves on after each insert.
@@ -582,10 +577,10 @@ namespace ActiveReports_Designer.Views
             // GetDirectoryName gives null for a null name and "" for a bare name such as the
             // default report; Length > 1 also skips a one-character root. Only a real existing
             // folder is used.
-            string s = Path.GetDirectoryName(currentFileName);
-            if (s != null && (s.Length > 1 && Directory.Exists(s)))
+            string directory = Path.GetDirectoryName(currentFileName);
+            if (directory != null && (directory.Length > 1 && Directory.Exists(directory)))
             {
-                dlgOpenFile.InitialDirectory = s;
+                dlgOpenFile.InitialDirectory = directory;
             }
             else
             {
@@ -620,10 +615,10 @@ namespace ActiveReports_Designer.Views
             dlgSaveFile.Title = Resources.mnuSaveAs;
             dlgSaveFile.FileName = currentFileName;
             dlgSaveFile.Filter = StringConstants.Rpx;
-            string s = Path.GetDirectoryName(currentFileName);
-            if (s != null && (s.Length > 1 && Directory.Exists(s)))
+            string directory = Path.GetDirectoryName(currentFileName);
+            if (directory != null && (directory.Length > 1 && Directory.Exists(directory)))
             {
-                dlgSaveFile.InitialDirectory = s;
+                dlgSaveFile.InitialDirectory = directory;
             }
             else
             {
@@ -677,36 +672,36 @@ namespace ActiveReports_Designer.Views
         /// </summary>
         private void OnRecentFile(object sender, EventArgs e)
         {
-            string s;
+            string filename;
             ToolStripMenuItem item = sender as ToolStripMenuItem;
             if (item.Name.CompareTo("RF1") == 0)
             {
-                s = registryContainer.RegistryData.RecentFiles[1];
+                filename = registryContainer.RegistryData.RecentFiles[1];
             }
             else if (item.Name.CompareTo("RF2") == 0)
             {
-                s = registryContainer.RegistryData.RecentFiles[2];
+                filename = registryContainer.RegistryData.RecentFiles[2];
             }
             else if (item.Name.CompareTo("RF3") == 0)
             {
-                s = registryContainer.RegistryData.RecentFiles[3];
+                filename = registryContainer.RegistryData.RecentFiles[3];
             }
             else if (item.Name.CompareTo("RF4") == 0)
             {
-                s = registryContainer.RegistryData.RecentFiles[4];
+                filename = registryContainer.RegistryData.RecentFiles[4];
             }
             else if (item.Name.CompareTo("RF5") == 0)
             {
-                s = registryContainer.RegistryData.RecentFiles[5];
+                filename = registryContainer.RegistryData.RecentFiles[5];
             }
             else
             {
                 return;
             }
 
-            if (!File.Exists(s))
+            if (!File.Exists(filename))
             {
-                ShowFileNotFoundMessage(s);
+                ShowFileNotFoundMessage(filename);
                 return;
             }
 
@@ -718,9 +713,9 @@ namespace ActiveReports_Designer.Views
                 return;
             }
 
-            reportDesigner.LoadReport(new FileInfo(s));
-            folder = Path.GetDirectoryName(s);
-            currentFileName = s;
+            reportDesigner.LoadReport(new FileInfo(filename));
+            folder = Path.GetDirectoryName(filename);
+            currentFileName = filename;
             Text = title + " - " + currentFileName;
             reportDesigner.IsDirty = false;
             RecentFileSave(currentFileName);
@@ -890,7 +885,6 @@ namespace ActiveReports_Designer.Views
         /// </summary>
         private void OverrideFileItems()
         {
-            ResourceManager resources = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + ".Properties.Resources", Assembly.GetExecutingAssembly());
 
             for (int i = 0; i < fileStrip.Items.Count; i++)
             {
@@ -898,9 +892,8 @@ namespace ActiveReports_Designer.Views
                 // only works before any relabelling.
                 if (string.Compare(fileStrip.Items[i].Text, "&New", StringComparison.Ordinal) == 0)
                 {
-                    EventHandler ev = OnNew;
                     ToolStripButton temp = fileStrip.Items[i] as ToolStripButton;
-                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, ev);
+                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, OnNew);
                     item.DisplayStyle = temp.DisplayStyle;
                     item.Text = Resources.mnuNew;
                     item.ToolTipText = Resources.mnuNewToolTip;
@@ -914,9 +907,8 @@ namespace ActiveReports_Designer.Views
                 }
                 else if (string.Compare(fileStrip.Items[i].Text, "&Open", StringComparison.Ordinal) == 0)
                 {
-                    EventHandler ev = OnOpen;
                     ToolStripButton temp = fileStrip.Items[i] as ToolStripButton;
-                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, ev);
+                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, OnOpen);
                     item.DisplayStyle = temp.DisplayStyle;
                     item.Text = Resources.mnuOpen;
                     item.ToolTipText = Resources.mnuOpenToolTip;
@@ -927,9 +919,8 @@ namespace ActiveReports_Designer.Views
                 }
                 else if (string.Compare(fileStrip.Items[i].Text, "&Save", StringComparison.Ordinal) == 0)
                 {
-                    EventHandler ev = OnSave;
                     ToolStripButton temp = fileStrip.Items[i] as ToolStripButton;
-                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, ev);
+                    ToolStripButton item = new ToolStripButton(temp.Text, temp.Image, OnSave);
                     item.DisplayStyle = temp.DisplayStyle;
                     item.Text = Resources.mnuSave;
                     item.ToolTipText = Resources.mnuSaveToolTip;
@@ -943,7 +934,6 @@ namespace ActiveReports_Designer.Views
 
         private void OverrideMenuItems()
         {
-            ResourceManager resources = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + ".Properties.Resources", Assembly.GetExecutingAssembly());
             // The File, Edit and Report menus are found by position 0, 1 and 2 on the designer's
             // menu strip.
             ToolStripDropDownItem items = menuStrip.Items[0] as ToolStripDropDownItem;
@@ -956,9 +946,8 @@ namespace ActiveReports_Designer.Views
                 {
                     if (string.Compare(items.DropDownItems[i].Text, "&New", StringComparison.Ordinal) == 0)
                     {
-                        EventHandler ev = OnNew;
                         ToolStripMenuItem temp = items.DropDownItems[i] as ToolStripMenuItem;
-                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, ev, temp.ShortcutKeys);
+                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, OnNew, temp.ShortcutKeys);
                         item.DisplayStyle = temp.DisplayStyle;
                         item.Text = Resources.mnuNew;
                         item.ToolTipText = Resources.mnuNewToolTip;
@@ -969,9 +958,8 @@ namespace ActiveReports_Designer.Views
                     }
                     else if (string.Compare(items.DropDownItems[i].Text, "&Open", StringComparison.Ordinal) == 0)
                     {
-                        EventHandler ev = OnOpen;
                         ToolStripMenuItem temp = items.DropDownItems[i] as ToolStripMenuItem;
-                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, ev, temp.ShortcutKeys);
+                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, OnOpen, temp.ShortcutKeys);
                         item.DisplayStyle = temp.DisplayStyle;
                         item.Text = Resources.mnuOpen;
                         item.ToolTipText = Resources.mnuOpenToolTip;
@@ -982,9 +970,8 @@ namespace ActiveReports_Designer.Views
                     }
                     else if (string.Compare(items.DropDownItems[i].Text, "&Save", StringComparison.Ordinal) == 0)
                     {
-                        EventHandler ev = OnSave;
                         ToolStripMenuItem temp = items.DropDownItems[i] as ToolStripMenuItem;
-                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, ev, temp.ShortcutKeys);
+                        ToolStripMenuItem item = new ToolStripMenuItem(temp.Text, temp.Image, OnSave, temp.ShortcutKeys);
                         item.DisplayStyle = temp.DisplayStyle;
                         item.Text = Resources.mnuSave;
                         item.ToolTipText = Resources.mnuSaveToolTip;
@@ -993,8 +980,7 @@ namespace ActiveReports_Designer.Views
                         items.DropDownItems.Insert(i, item);
                         // An extra Save As item goes right after Save. The loop then visits it
                         // next, and its text matches none of the cases.
-                        ev = OnSaveAs;
-                        item = new ToolStripMenuItem(Resources.mnuSaveAs, temp.Image, ev);
+                        item = new ToolStripMenuItem(Resources.mnuSaveAs, temp.Image, OnSaveAs);
                         item.Text = Resources.mnuSaveAs;
                         item.ToolTipText = Resources.mnuSaveAsToolTip;
                         item.DisplayStyle = temp.DisplayStyle;
@@ -1057,7 +1043,6 @@ namespace ActiveReports_Designer.Views
 
         private void OverrideReportMenuItems()
         {
-            ResourceManager resources = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + ".Properties.Resources", Assembly.GetExecutingAssembly());
             ToolStripDropDownItem items = menuStrip.Items[2] as ToolStripDropDownItem;
 
             if (items != null)
@@ -1117,13 +1102,13 @@ namespace ActiveReports_Designer.Views
                                 {
                                     subitems.DropDownItems[j].Text = Resources.mnuPreview;
                                     subitems.DropDownItems[j].ToolTipText = Resources.mnuPreviewToolTip;
-                                    ToolStripDropDownItem subsubitem1 = subitems.DropDownItems[j] as ToolStripDropDownItem;
+                                    ToolStripDropDownItem previewItem = subitems.DropDownItems[j] as ToolStripDropDownItem;
                                     // OnPreview is added alongside any handler the item already
                                     // has. The same item is then put back at its own position, and
                                     // it must be a ToolStripDropDownItem.
-                                    subsubitem1.Click += OnPreview;
+                                    previewItem.Click += OnPreview;
                                     subitems.DropDownItems.RemoveAt(j);
-                                    subitems.DropDownItems.Insert(j, subsubitem1);
+                                    subitems.DropDownItems.Insert(j, previewItem);
                                 }
                             }
                         }
@@ -1173,10 +1158,10 @@ namespace ActiveReports_Designer.Views
                     dlgSaveFile.Title = SharedResources.Save;
                     dlgSaveFile.FileName = currentFileName;
                     dlgSaveFile.Filter = StringConstants.Rpx;
-                    string s = Path.GetDirectoryName(currentFileName);
-                    if (s != null && (s.Length > 1 && Directory.Exists(s)))
+                    string directory = Path.GetDirectoryName(currentFileName);
+                    if (directory != null && (directory.Length > 1 && Directory.Exists(directory)))
                     {
-                        dlgSaveFile.InitialDirectory = s;
+                        dlgSaveFile.InitialDirectory = directory;
                     }
                     else
                     {
@@ -1222,16 +1207,14 @@ namespace ActiveReports_Designer.Views
             registryContainer.ReadData();
             // Status 1 means a minute autosave left a temp copy that was never saved or discarded;
             // 0 means there is nothing to recover.
-            bool flag = registryContainer.RegistryData.RecoveryData.Status == 1;
+            bool recoveryPending = registryContainer.RegistryData.RecoveryData.Status == 1;
             // Status is cleared and written before the prompt. A declined recovery, or a crash
             // while the temp file loads, is then not offered again at the next start.
             registryContainer.RegistryData.RecoveryData.Status = 0;
             registryContainer.WriteData();
-            if (flag)
+            if (recoveryPending)
             {
-                string s = Resources.recovery;
-                string str = registryContainer.RegistryData.RecoveryData.RpxName.ToUpper();
-                if (MessageBox.Show(s + "\n\n" + str, title, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                if (MessageBox.Show(Resources.recovery + "\n\n" + registryContainer.RegistryData.RecoveryData.RpxName.ToUpper(), title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     // The work is loaded from the temp copy, but the window and the recent list
                     // take the original report name, so the next save goes to the original file.
@@ -1257,19 +1240,19 @@ namespace ActiveReports_Designer.Views
             {
                 foreach (object o in argList)
                 {
-                    string s = o.ToString();
-                    if (s.Length < 1)
+                    string name = o.ToString();
+                    if (name.Length < 1)
                     {
                         return;
                     }
 
-                    string path = Utilities.AddPrefixSuffix(s, registryUtilities.GetReportsDirectory(), ".rpx");
+                    string path = Utilities.AddPrefixSuffix(name, registryUtilities.GetReportsDirectory(), ".rpx");
 
                     // An empty result from ReportFileExists means the file was not found. The
                     // message then shows the argument as typed, not the resolved path.
                     if (registryUtilities.ReportFileExists(path, registryUtilities.GetReportsDirectory()).Length < 1)
                     {
-                        ShowFileNotFoundMessage(s);
+                        ShowFileNotFoundMessage(name);
                         return;
                     }
 
@@ -1302,11 +1285,11 @@ namespace ActiveReports_Designer.Views
 
             // Deleting the autosave copy relies on TempName returning the same path for the same
             // arguments as in TimerTick.
-            string sTempFile = registryUtilities.TempName("ActiveReports_Designer_Temp", ".RPX");
+            string tempFile = registryUtilities.TempName("ActiveReports_Designer_Temp", ".RPX");
 
-            if (File.Exists(sTempFile))
+            if (File.Exists(tempFile))
             {
-                File.Delete(sTempFile);
+                File.Delete(tempFile);
             }
 
             // Cleared on a normal exit so the next start offers no recovery.
