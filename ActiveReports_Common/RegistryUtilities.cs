@@ -14,13 +14,13 @@ namespace ActiveReports_Common
         string m_dorriria_reports_folder = DorririaSettings.SharedFolder + @"Common\Reports";
         string m_shared_folder = DorririaSettings.SharedFolder;
 
-        private string GetRegStr(string vkey)
+        private string GetRegStr(string name)
         {
             var myKey = Registry.CurrentUser.CreateSubKey(AR_REGISTRY_KEY);
             string retval = null;
             try
             {
-                retval = myKey.GetValue(vkey).ToString();
+                retval = myKey.GetValue(name).ToString();
             }
             catch (Exception)
             {
@@ -171,9 +171,9 @@ namespace ActiveReports_Common
         /// <summary>
         /// True when the value exists under the designer's registry key.
         /// </summary>
-        public static bool ValidateRunDialogRegistry(string akey)
+        public static bool ValidateRunDialogRegistry(string name)
         {
-            return new RegistryUtilities().GetRegStr(akey) != null;
+            return new RegistryUtilities().GetRegStr(name) != null;
         }
 
         /// <summary>
